@@ -1,6 +1,7 @@
 // Stand-in for the BfLogger log server: listens on the release and development base URLs,
 // prints one line for each upload (its path and its body) and answers 200.
 using BfLogger;
+using System;
 using System.IO;
 using System.Net;
 using System.Threading;
@@ -12,9 +13,7 @@ namespace LogServer
     {
         static void Main()
         {
-            Start(System.Console.Out);
-            System.Console.WriteLine("Listening on " + BfConstParam.BFIRST_SERVER_BASE_URL_FOR_DEVELOPMENT +
-                " and " + BfConstParam.BFIRST_SERVER_BASE_URL_FOR_RELEASE);
+            Start(Console.Out);
             Thread.Sleep(Timeout.Infinite);
         }
 
