@@ -69,9 +69,9 @@ namespace BfLoggerc.Tests
         {
             Assert.Equal(1, RunMain("-i", "x"));
             Assert.Equal(1, RunMain("-i", "-a", "x", "-v", "1", "-f", "log"));
-            Assert.Equal(1, Run("x=1\n", new StringWriter(), "-c", "x"));
+            Assert.Equal(1, Run("x=1\n", null, "-c", "x"));
             Assert.Equal(2, RunMain("-i", "c", "-a", "a", "-v", "1", "-f", "missing.log"));
-            Assert.Equal(4, Run("x_2=0\nx=1\nx=2\n", new StringWriter()));
+            Assert.Equal(4, Run("x_2=0\nx=1\nx=2\n", null));
             Assert.Equal(5, Run("x=1\n", null));
         }
     }
