@@ -144,8 +144,7 @@ namespace BfLoggerc
 
             if (proxy != null)
             {
-                ICredentials credentials = CredentialCache.DefaultNetworkCredentials;
-                proxy.Credentials = credentials;
+                proxy.Credentials = CredentialCache.DefaultNetworkCredentials;
 
                 try
                 {
