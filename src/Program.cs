@@ -38,7 +38,7 @@ namespace BfLoggerc
                     // Format is "key=value;key=value". A pair without '=' or a repeated key
                     // throws, which becomes r_ParamError.
                     addLogDic = parsArgs["-c"].Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries)
-                    .ToList().Select(item => item.Split(new char[] { '=' }, 2)).ToDictionary(x => x[0], x => x[1]);
+                    .Select(item => item.Split(new char[] { '=' }, 2)).ToDictionary(x => x[0], x => x[1]);
 
                 }
                 catch (Exception)
